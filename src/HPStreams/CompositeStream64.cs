@@ -1,0 +1,196 @@
+using System;
+using System.Net.Sockets;
+using System.IO;
+
+namespace Com.HP.App.HPToolkit.HPStreams
+{
+    
+    /// <summary>
+    /// CompositeStream64 provides methods to open, close and access data over
+    /// a USB composite bulk channel at a particular address (64-bit interface).
+    /// </summary>
+        public class CompositeStream64 : HPStream
+    {
+        private Boolean _didChannelOpen;
+
+        /// <summary>
+        /// The 64-bit bulk channel is opened in the constructor. A failed open throws, so a
+        /// constructed instance always starts with the channel open.
+        /// </summary>
+        public CompositeStream64(String address)
+            : base (address)
+        {
+            _didChannelOpen = USBCompStreamsInterface64.OpenBulk(address);
+
+            if (!_didChannelOpen)
+                throw new Exception("CompositeStreams64 constructor, could not connect: " + _address);
+        }
+
+        public override void Close()
+        {
+            // CloseBulk is only called for a channel this instance opened. A false result throws
+            // before base.Close runs.
+            if (_didChannelOpen)
+            {
+                bool didChannelClose = USBCompStreamsInterface64.CloseBulk();                     
+            
+                if (!didChannelClose)
+		            throw new Exception("CompositeStreams64.CloseBulk(): " + _address);               
+            }
+
+            base.Close();
+        }
+        public override bool CanRead
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override bool CanWrite
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override bool CanSeek
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        public override long Length
+        {
+            get
+            {
+                return 0;
+            }
+        }
+
+        public override long Position
+        {
+            get
+            {
+                return (long)0;
+            }
+            set
+            {
+                if (Position > 0)
+                    Position = value;                 
+            }
+        }
+
+        /// <summary>
+        /// Reads a single byte through Read(byte[], int, int), which returns 0, not -1, when the
+        /// channel read fails.
+        /// </summary>
+        public override int Read()
+        {
+            int val = -1;                       
+            if (_didChannelOpen)
+            {                
+                byte[] data = new byte[1];
+                val = Read(data, 0, 1);
+
+                if (val != -1)
+                    val = data[0];
+            }
+
+            return val;
+        }
+
+        /// <summary>
+        /// Returns -1 on a failed bulk read and 0 if the channel is not open. Otherwise it returns
+        /// the count the native call reports.
+        /// </summary>
+        public override int Read(byte[] buffer)
+        {
+            ulong bytesRead = 0;
+
+            if (_didChannelOpen)
+            {                
+                bytesRead = (ulong) buffer.Length;
+                bool didReadingFromChannel = USBCompStreamsInterface64.ReadBulk(buffer, ref bytesRead);
+                 if (didReadingFromChannel == false)
+                    return -1;
+            }
+
+            return (int) bytesRead;            
+        }
+
+        /// <summary>
+        /// All count bytes of the temporary buffer are copied into buffer at offset, whatever count
+        /// the native read reports. The buffer must therefore have room for offset + count bytes. A
+        /// zero count or an unopened channel returns 0 without a native call.
+        /// </summary>
+        public override int Read(byte[] buffer, int offset, int count)
+        {
+            int bufferLen = count; //bufferLen rep the actual bytes to read.
+            ulong bytesRead = (ulong) bufferLen;
+            
+            byte[] origBuffer = buffer;
+            byte[] newBuffer = new byte[bufferLen] ;  
+            
+            if (_didChannelOpen && bytesRead != 0)
+            {                
+                bool didReadingFromChannel = USBCompStreamsInterface64.ReadBulk(newBuffer, ref bytesRead);
+                if (didReadingFromChannel == false)
+                    return 0;
+
+                for(int i = 0; i < newBuffer.Length; i++)
+                     origBuffer[i + offset] = newBuffer[i];
+
+                return (int)bytesRead;                
+            }
+
+            return 0;
+        }
+
+        public override void Write(byte[] buffer, int offset, int count)
+        {
+            int bufferLen = count; //bufferLen rep the actual bytes to read.
+            ulong bytesWrite = (ulong) bufferLen;
+                        
+            byte[] origBuffer = buffer;
+            // The native call takes a whole array with no offset, so only the requested slice is
+            // copied out first. offset + count must lie within buffer, or the copy loop throws.
+            byte[] finalBuffer = new byte[bufferLen] ;  
+
+            //We need to copy just the bytes that will be written.
+            for (int i = 0; i < finalBuffer.Length; i++)
+                finalBuffer[i] = origBuffer[i + offset];
+                        
+            if (_didChannelOpen)
+            {
+               bool didWritingToChannel = USBCompStreamsInterface64.WriteBulk(finalBuffer, ref bytesWrite);
+                if (didWritingToChannel == false)
+                    throw new Exception("CompositeStreams64.WriteBulk(): " + _address);
+                // I do not know why we need a sleep here, but at the moment, without this
+                // sleep, the printer does not receive the complete job.
+                System.Threading.Thread.Sleep(500);
+            }            
+        }
+
+        public override void Flush()
+        {
+          // Do nothing
+        }
+
+        /// <summary>
+        /// This channel cannot seek. Seek, Length and Position all report 0.
+        /// </summary>
+        public override long Seek(long offset, SeekOrigin origin)
+        {
+            return 0;
+        }
+
+        public override void SetLength(long value)
+        {
+        }		                
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Text;
+using System.Threading.Tasks;
+using Com.HP.App.HPToolkit.HPProxy;
+using Com.HP.App.HPToolkit.HPStreams;
+using Xunit;
+
+namespace Com.HP.App.HPToolkit.Tests
+{
+    /// <summary>
+    /// The USB and Dot4 streams over the driver stand-in, with a LoopbackDevice as the device.
+    /// Each driver holds one channel, so these tests run one at a time.
+    /// </summary>
+    [Collection("Device drivers")]
+    public class DeviceStreamTests
+    {
+        public static HPStream Open(string kind, int port)
+        {
+            string address = "127.0.0.1:" + port;
+            switch (kind)
+            {
+                case "Composite": return new CompositeStream(address);
+                case "Composite64": return new CompositeStream64(address);
+                case "Legacy": return new LegacyCompositeStream(address);
+                case "Marvel": return new MarvelCompositeStream(address);
+                default: return new Dot4Stream("127.0.0.1", port, "PRINT", true);
+            }
+        }
+
+        [Theory]
+        [InlineData("Composite")]
+        [InlineData("Composite64")]
+        [InlineData("Legacy")]
+        [InlineData("Marvel")]
+        [InlineData("Dot4")]
+        public async Task StreamWritesReadsAndCloses(string kind)
+        {
+            using LoopbackDevice device = new LoopbackDevice("pong", 4);
+            HPStream stream = Open(kind, device.Port);
+
+            stream.Write(Encoding.ASCII.GetBytes("xping"), 1, 4);
+            byte[] reply = new byte[8];
+            int count = stream.Read(reply, 2, 4);
+            stream.Close();
+
+            Assert.Equal("ping", await device.Received);
+            Assert.Equal(4, count);
+            Assert.Equal("pong", Encoding.ASCII.GetString(reply, 2, count));
+        }
+
+        [Fact]
+        public async Task HttpProxyRunsOverACompositeStream()
+        {
+            string request = "GET /DevMgmt/x.xml HTTP/1.1\r\n\r\n";
+            using LoopbackDevice device = new LoopbackDevice("HTTP/1.1 200 OK\r\nContent-Length: 6\r\n\r\n<x/>\r\n");
+            CompositeStream stream = new CompositeStream("127.0.0.1:" + device.Port);
+            HttpProxy proxy = new HttpProxy();
+
+            Assert.Equal(HttpProxyReturnValue.Success, proxy.DoRequest(stream, request));
+            stream.Close();
+            Assert.Equal(request, await device.Received);
+            Assert.Equal("<x/>\r\n", Encoding.UTF8.GetString(proxy.ResponseData));
+        }
+
+        [Fact]
+        public void CompositeStreamWhereNothingListensThrows()
+        {
+            Exception e = Assert.Throws<Exception>(() => new CompositeStream("127.0.0.1:" + LoopbackDevice.ClosedPort()));
+            Assert.StartsWith("CompositeStreams constructor, could not connect:", e.Message);
+        }
+    }
+}

@@ -14,6 +14,8 @@ namespace Com.HP.App.HPToolkit.Tests
     [Collection("Device drivers")]
     public class DeviceStreamTests
     {
+        public static readonly TheoryData<string> Kinds = new TheoryData<string> { "Composite", "Composite64", "Legacy", "Marvel", "Dot4" };
+
         public static HPStream Open(string kind, int port)
         {
             string address = "127.0.0.1:" + port;
@@ -28,11 +30,7 @@ namespace Com.HP.App.HPToolkit.Tests
         }
 
         [Theory]
-        [InlineData("Composite")]
-        [InlineData("Composite64")]
-        [InlineData("Legacy")]
-        [InlineData("Marvel")]
-        [InlineData("Dot4")]
+        [MemberData(nameof(Kinds))]
         public async Task StreamWritesReadsAndCloses(string kind)
         {
             using LoopbackDevice device = new LoopbackDevice("pong", 4);
@@ -60,6 +58,34 @@ namespace Com.HP.App.HPToolkit.Tests
             stream.Close();
             Assert.Equal(request, await device.Received);
             Assert.Equal("<x/>\r\n", Encoding.UTF8.GetString(proxy.ResponseData));
+        }
+
+        [Theory]
+        [MemberData(nameof(Kinds))]
+        public void ReadByteWithNothingReadIsMinusOne(string kind)
+        {
+            using LoopbackDevice device = new LoopbackDevice("", 0);
+            HPStream stream = Open(kind, device.Port);
+
+            int value = stream.Read();
+            stream.Close();
+
+            Assert.Equal(-1, value);
+        }
+
+        [Fact]
+        public void HttpProxyReportsAFailedDeviceWriteAsWriteException()
+        {
+            using LoopbackDevice device = new LoopbackDevice("", 0);
+            CompositeStream stream = new CompositeStream("127.0.0.1:" + device.Port);
+            stream.Close();
+            HttpProxy proxy = new HttpProxy();
+            bool? written = null;
+            proxy.DataWrite += (sender, e) => written ??= e.Success;
+
+            Assert.Equal(HttpProxyReturnValue.WriteException, proxy.DoRequest(stream, "GET / HTTP/1.1\r\n\r\n"));
+            Assert.Contains("CompositeStreams.WriteBulk()", proxy.WriteExceptionMsg);
+            Assert.False(written);
         }
 
         [Fact]

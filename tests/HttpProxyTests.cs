@@ -39,6 +39,15 @@ namespace Com.HP.App.HPToolkit.Tests
         }
 
         [Fact]
+        public void ContentLengthBodyThatEndsEarlyIsAReadException()
+        {
+            HttpProxy proxy = new HttpProxy();
+
+            Assert.Equal(HttpProxyReturnValue.ReadException, Exchange(proxy, "HTTP/1.1 200 OK\r\nContent-Length: 10\r\n\r\nshort"));
+            Assert.NotNull(proxy.ReadExceptionMsg);
+        }
+
+        [Fact]
         public void ChunkedBodyIsJoined()
         {
             HttpProxy proxy = new HttpProxy();

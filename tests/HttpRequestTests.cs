@@ -33,6 +33,14 @@ namespace Com.HP.App.HPToolkit.Tests
         }
 
         [Fact]
+        public void ContentLengthCountsTheBodyBytes()
+        {
+            HttpRequest request = new HttpRequest("/form", "name=ä");
+
+            Assert.Contains("\r\nCONTENT-LENGTH:7\r\n", request.Request);
+        }
+
+        [Fact]
         public void PasswordAddsBasicAuthorization()
         {
             HttpRequest request = new HttpRequest("/");

@@ -402,6 +402,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
                 try
                 {
                     _streams.Write(data, 0, sendBytes);
+                    _streams.Flush();
                     evt = new ConnectionEventArgs(true);
                 }
                 catch (Exception e)
@@ -698,6 +699,11 @@ namespace Com.HP.App.HPToolkit.HPProxy
                 catch (Exception e)
                 {
                     throw new ReadException(e);
+                }
+
+                if (respBody.Length < _contentLengthValue)
+                {
+                    throw new ReadException(new Exception("HttpProxy.ReadHttpResponseBody(): connection ended inside the body"));
                 }
 
                 // read our concatenation of header & body into our string that stores everything

@@ -181,7 +181,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
 				if (Body == null)
 					AddHeader("CONTENT-LENGTH", "0");
 				else
-					AddHeader("CONTENT-LENGTH", Body.Length.ToString());
+					AddHeader("CONTENT-LENGTH", Encoding.UTF8.GetByteCount(Body).ToString());
 			}
 			else
 			{

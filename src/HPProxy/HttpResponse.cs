@@ -48,7 +48,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
 			// the http response protocol version, response code, and response code message
 			// come back in the first line in http content.
 			string responseHeader = headers[0];
-			string[] responseHeaderTokens = responseHeader.Split(new char[] {' '});
+			string[] responseHeaderTokens = responseHeader.Split(new char[] {' '}, 3);
 			_responseVersion = responseHeaderTokens[0];
 			// A status line with no space has a single token, and this index throws.
 			_responseCode = responseHeaderTokens[1];

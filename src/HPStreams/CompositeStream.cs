@@ -86,8 +86,8 @@ namespace Com.HP.App.HPToolkit.HPStreams
         }
 
         /// <summary>
-        /// Reads a single byte through Read(byte[], int, int), which returns 0, not -1, when the
-        /// channel read fails.
+        /// Reads a single byte through Read(byte[], int, int), which returns 0 when the channel
+        /// read fails or brings no bytes; that gives -1.
         /// </summary>
         public override int Read()
         {
@@ -95,9 +95,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
             if (_didChannelOpen)
             {                
                 byte[] data = new byte[1];
-                val = Read(data, 0, 1);
-
-                if (val != -1)
+                if (Read(data, 0, 1) > 0)
                     val = data[0];
             }
 

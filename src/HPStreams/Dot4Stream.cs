@@ -103,10 +103,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			if ( _didChannelOpen )
 			{
 				byte[] buffer = new byte[1] ;
-				// Routed through the offset overload, so a zero-length result yields buffer[0],
-				// which is 0.
-				value = Read(buffer, 0, 1);
-				if ( value != -1 )
+				if ( Read(buffer, 0, 1) > 0 )
 					value = (int)buffer[0];	
 			}
 			return value;

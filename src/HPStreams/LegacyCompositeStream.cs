@@ -102,10 +102,8 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			if ( _didChannelOpen )
 			{
 				byte[] buffer = new byte[1] ;
-				value = Read(buffer, 0, 1);
-				// A failed ReadBulk makes the offset overload return 0, so that case reaches this
-				// check as a valid byte value 0.
-				if ( value != -1 )
+				// A failed ReadBulk makes the offset overload return 0, so that case stays -1.
+				if ( Read(buffer, 0, 1) > 0 )
 					value = (int)buffer[0];	
 			}
 			return value;

@@ -99,10 +99,8 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			if ( _didChannelOpen )
 			{
 				byte[] buffer = new byte[1] ;
-				value = Read(buffer, 0, 1);
-				// Read with offset returns 0, not -1, when ReadBulk fails, so this check lets a
-				// failure come back as byte value 0.
-				if ( value != -1 )
+				// Read with offset returns 0, not -1, when ReadBulk fails, so a failure stays -1.
+				if ( Read(buffer, 0, 1) > 0 )
 					value = (int)buffer[0];	
 			}
 			return value;

@@ -119,8 +119,9 @@ namespace Com.HP.App.HPToolkit.HPStreams
         }
 
         /// <summary>
-        /// Nulling _clientSocket makes every later Read and Write a no-op that returns 0. Any close
-        /// error is rethrown as a plain Exception carrying the address.
+        /// Nulling _clientSocket and _stream makes a second Close, and every later Read and Write, a
+        /// no-op; Read then returns 0. Any close error is rethrown as a plain Exception carrying
+        /// the address.
         /// </summary>
         public override void Close()
         {
@@ -131,6 +132,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                     _stream.Close();
                     _clientSocket.Close();
                     _clientSocket = null;
+                    _stream = null;
                 }
             }
             catch (Exception e)
@@ -183,8 +185,8 @@ namespace Com.HP.App.HPToolkit.HPStreams
         }
 
         /// <summary>
-        /// Returns -1 only when the socket is already closed. At end of stream the inner Read
-        /// returns 0, not -1.
+        /// Returns -1 when the socket is already closed, or at end of stream, where the inner Read
+        /// returns 0.
         /// </summary>
         public override int Read()
         {
@@ -192,9 +194,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
             if (_clientSocket != null)
             {                
                 byte[] data = new byte[1];
-                val = Read(data, 0, 1);
-
-                if (val != -1)
+                if (Read(data, 0, 1) > 0)
                     val = data[0];
             }
 

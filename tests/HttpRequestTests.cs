@@ -57,6 +57,7 @@ namespace Com.HP.App.HPToolkit.Tests
             request.AddHeaders(new[] { "Host:a:b" });
 
             Assert.Equal("a:b", request.RequestHeaderTable["HOST"]);
+            Assert.Contains("\r\nHOST:a:b\r\n", request.Request);
         }
     }
 }

@@ -281,6 +281,9 @@ namespace Com.HP.App.HPToolkit.HPProxy
             // reset content length
             _contentLengthValue = -1;
 
+            // reset the redirect target
+            _location = null;
+
             // files (or a missing connection) are used as they are; any other stream
             // gets my own buffered stream wrapped around it that I know I can set initial conditions on.
             FileStream fs = connection as FileStream;

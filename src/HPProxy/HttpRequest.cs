@@ -172,9 +172,10 @@ namespace Com.HP.App.HPToolkit.HPProxy
 			// a ":". this is why the header contains more than one token.
 			if ( headers == null )
 			{
-				// Keys are upper-cased by AddHeader, so these overwrite any earlier Host header
-				// whatever its case.
-				AddHeader("HOST", "localhost");
+				// Keys are upper-cased by AddHeader, so a Host header the caller added, whatever its
+				// case, is kept, and localhost is only the default.
+				if ( !_headerTable.ContainsKey("HOST") )
+					AddHeader("HOST", "localhost");
 				AddHeader("USER-AGENT", HttpProxy.ProxyVersion);
 				// this has to be defined again because the body may have changed since
 				// the constructor was called

@@ -40,6 +40,7 @@ namespace Com.HP.App.HPToolkit.Tests
             byte[] reply = new byte[8];
             int count = stream.Read(reply, 2, 4);
             stream.Close();
+            stream.Dispose();
 
             Assert.Equal("ping", await device.Received);
             Assert.Equal(4, count);
@@ -73,17 +74,47 @@ namespace Com.HP.App.HPToolkit.Tests
             Assert.Equal(-1, value);
         }
 
+        [Theory]
+        [MemberData(nameof(Kinds))]
+        public void FailedDriverReadThrows(string kind)
+        {
+            using LoopbackDevice device = new LoopbackDevice("", 1, true);
+            HPStream stream = Open(kind, device.Port);
+            stream.Write(new byte[1], 0, 1);
+
+            Assert.Throws<Exception>(() => stream.Read(new byte[4], 0, 4));
+            stream.Close();
+        }
+
+        [Fact]
+        public void HttpProxyReportsAFailedDeviceReadAsReadException()
+        {
+            using LoopbackDevice device = new LoopbackDevice("", -1, true);
+            Dot4Stream stream = new Dot4Stream("127.0.0.1", device.Port, "PRINT", true);
+            HttpProxy proxy = new HttpProxy();
+
+            HttpProxyReturnValue result = proxy.DoRequest(stream, "GET / HTTP/1.1\r\n\r\n");
+            stream.Close();
+
+            Assert.Equal(HttpProxyReturnValue.ReadException, result);
+            Assert.Contains("Dot4Streams.Read()", proxy.ReadExceptionMsg);
+        }
+
         [Fact]
         public void HttpProxyReportsAFailedDeviceWriteAsWriteException()
         {
-            using LoopbackDevice device = new LoopbackDevice("", 0);
+            using LoopbackDevice device = new LoopbackDevice("", 1, true);
             CompositeStream stream = new CompositeStream("127.0.0.1:" + device.Port);
-            stream.Close();
+            stream.Write(new byte[1], 0, 1);
+            Assert.Throws<Exception>(() => stream.Read(new byte[1], 0, 1));
             HttpProxy proxy = new HttpProxy();
             bool? written = null;
             proxy.DataWrite += (sender, e) => written ??= e.Success;
 
-            Assert.Equal(HttpProxyReturnValue.WriteException, proxy.DoRequest(stream, "GET / HTTP/1.1\r\n\r\n"));
+            HttpProxyReturnValue result = proxy.DoRequest(stream, "GET / HTTP/1.1\r\n\r\n");
+            stream.Close();
+
+            Assert.Equal(HttpProxyReturnValue.WriteException, result);
             Assert.Contains("CompositeStreams.WriteBulk()", proxy.WriteExceptionMsg);
             Assert.False(written);
         }

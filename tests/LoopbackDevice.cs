@@ -10,17 +10,18 @@ namespace Com.HP.App.HPToolkit.Tests
     /// <summary>
     /// Plays the device on a 127.0.0.1 port: accepts one connection, reads until the request is
     /// whole (requestLength bytes, or else up to the blank line of an HTTP header), sends the
-    /// reply, ends its side and drains what is left until the client closes.
+    /// reply, ends its side and drains what is left until the client closes. A device made to reset
+    /// resets the connection once the request is whole, and sends no reply.
     /// </summary>
     public sealed class LoopbackDevice : IDisposable
     {
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
 
-        public LoopbackDevice(string reply, int requestLength = -1)
+        public LoopbackDevice(string reply, int requestLength = -1, bool reset = false)
         {
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            Received = Task.Run(() => Serve(Encoding.UTF8.GetBytes(reply), requestLength));
+            Received = Task.Run(() => Serve(Encoding.UTF8.GetBytes(reply), requestLength, reset));
         }
 
         public int Port { get; }
@@ -42,7 +43,7 @@ namespace Com.HP.App.HPToolkit.Tests
             return port;
         }
 
-        private string Serve(byte[] reply, int requestLength)
+        private string Serve(byte[] reply, int requestLength, bool reset)
         {
             using TcpClient client = _listener.AcceptTcpClient();
             NetworkStream stream = client.GetStream();
@@ -51,6 +52,11 @@ namespace Com.HP.App.HPToolkit.Tests
             int count;
             while (!IsWhole(received, requestLength) && (count = stream.Read(buffer, 0, buffer.Length)) > 0)
                 received.Write(buffer, 0, count);
+            if (reset)
+            {
+                client.Client.Close(0);
+                return Encoding.UTF8.GetString(received.ToArray());
+            }
             stream.Write(reply, 0, reply.Length);
             client.Client.Shutdown(SocketShutdown.Send);
             while (stream.Read(buffer, 0, buffer.Length) > 0)

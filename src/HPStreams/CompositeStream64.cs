@@ -29,13 +29,14 @@ namespace Com.HP.App.HPToolkit.HPStreams
         public override void Close()
         {
             // CloseBulk is only called for a channel this instance opened. A false result throws
-            // before base.Close runs.
+            // before base.Close runs; after a good close the channel counts as not open.
             if (_didChannelOpen)
             {
                 bool didChannelClose = USBCompStreamsInterface64.CloseBulk();                     
             
                 if (!didChannelClose)
 		            throw new Exception("CompositeStreams64.CloseBulk(): " + _address);               
+                _didChannelOpen = false;
             }
 
             base.Close();
@@ -86,8 +87,8 @@ namespace Com.HP.App.HPToolkit.HPStreams
         }
 
         /// <summary>
-        /// Reads a single byte through Read(byte[], int, int), which returns 0 when the channel
-        /// read fails or brings no bytes; that gives -1.
+        /// Reads a single byte through Read(byte[], int, int), which throws when the channel read
+        /// fails and returns 0 when it brings no bytes; that gives -1.
         /// </summary>
         public override int Read()
         {
@@ -138,7 +139,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
             {                
                 bool didReadingFromChannel = USBCompStreamsInterface64.ReadBulk(newBuffer, ref bytesRead);
                 if (didReadingFromChannel == false)
-                    return 0;
+                    throw new Exception("CompositeStreams64.ReadBulk(): " + _address);
 
                 for(int i = 0; i < newBuffer.Length; i++)
                      origBuffer[i + offset] = newBuffer[i];
@@ -166,7 +167,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
             if (_didChannelOpen)
             {
                bool didWritingToChannel = USBCompStreamsInterface64.WriteBulk(finalBuffer, ref bytesWrite);
-                if (didWritingToChannel == false)
+                if (didWritingToChannel == false || bytesWrite != (ulong) bufferLen)
                     throw new Exception("CompositeStreams64.WriteBulk(): " + _address);
                 // I do not know why we need a sleep here, but at the moment, without this
                 // sleep, the printer does not receive the complete job.

@@ -32,13 +32,14 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		 */
 		public override void Close()
 		{
-			// The driver Close is called only when the open succeeded, and a failed close throws
+			// The driver Close is called only while the channel is open, and a failed close throws
 			// before base.Close runs.
 			if ( _didChannelOpen )
 			{
 				bool result = Dot4StreamsInterface.Close();
 				if ( !result )
 					throw new Exception("Dot4Streams.Close(), could not close connection: " + _address );
+				_didChannelOpen = false;
 			}
 
             base.Close();
@@ -93,7 +94,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		 * This method will call the dll and get bytes from it
 		 * We have to create buffer and pass that to the dll.
 		 * The return value from this method is the status of the read. -1 means
-		 * some error occurred.
+		 * nothing could be read; a failed driver read throws.
 		 */
 		public override int Read()
 		{
@@ -149,7 +150,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			{
 				bool status = Dot4StreamsInterface.Read(recvBytes, ref tempCount);
 				if ( !status ) 
-					return -1;
+					throw new Exception("Dot4Streams.Read(): " + _address);
 				for ( int i=0; i < recvBytes.Length; i++ )
 				    bytes[i + offset] = recvBytes[i];
 
@@ -171,13 +172,13 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			for ( int i=0; i < sendBuffer.Length; i++ )
                 sendBuffer[i] = bytes[i + offset];
 
-			// When the channel never opened, the bytes are dropped silently and no exception is
+			// When the channel is not open, the bytes are dropped silently and no exception is
 			// thrown.
 			if (_didChannelOpen)
 			{
 				ulong temp = (ulong)tempCount;
 				bool status = Dot4StreamsInterface.Write(sendBuffer, ref temp);
-				if ( !status )
+				if ( !status || temp != (ulong)tempCount )
 					throw new Exception("CompositeStreams.Write(): " + _address);
 			}
 		}

@@ -32,13 +32,14 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		 */
 		public override void Close()
 		{
-			// CloseBulk runs only after a successful open; if it fails, the exception skips
+			// CloseBulk runs only while the channel is open; if it fails, the exception skips
 			// base.Close.
 			if ( _didChannelOpen )
 			{
 				bool result = LegacyUSBCompStreamsInterface.CloseBulk();
 				if ( !result )
 					throw new Exception("LegacyCompositeStreams.CloseBulk(): " + _address );
+				_didChannelOpen = false;
 			}
 
             base.Close();
@@ -93,7 +94,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		 * This method will call the dll and get bytes from it
 		 * We have to create buffer and pass that to the dll.
 		 * The return value from this method is the status of the read. -1 means
-		 * some error occurred.
+		 * nothing could be read; a failed driver read throws.
 		 */
 		public override int Read()
 		{
@@ -102,7 +103,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			if ( _didChannelOpen )
 			{
 				byte[] buffer = new byte[1] ;
-				// A failed ReadBulk makes the offset overload return 0, so that case stays -1.
+				// A failed ReadBulk makes the offset overload throw; no bytes read stays -1.
 				if ( Read(buffer, 0, 1) > 0 )
 					value = (int)buffer[0];	
 			}
@@ -145,8 +146,9 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			if ( _didChannelOpen && tempCount != 0 )
 			{
 				bool status = LegacyUSBCompStreamsInterface.ReadBulk(recvBytes, ref tempCount);
-				// A driver failure returns 0, the same value as an empty read.
-				if ( !status ) return 0;
+				// A driver failure throws, so it is not taken for an empty read.
+				if ( !status )
+					throw new Exception("LegacyCompositeStreams.ReadBulk(): " + _address);
 
 				for ( int i=0; i < recvBytes.Length; i++ )
 					bytes[i + offset] = recvBytes[i];
@@ -177,7 +179,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			{
 				ulong temp = (ulong)tempCount;
 				bool status = LegacyUSBCompStreamsInterface.WriteBulk(sendBuffer, ref temp);
-				if ( !status )
+				if ( !status || temp != (ulong)tempCount )
 					throw new Exception("LegacyCompositeStreams.WriteBulk(): " + _address);
 
 				// Each successful write is followed by a 500 ms pause on the calling thread.

@@ -29,13 +29,14 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		 */
 		public override void Close()
 		{
-			// CloseBulk is called only after a successful open, and a failed close throws before
+			// CloseBulk is called only while the channel is open, and a failed close throws before
 			// base.Close runs.
 			if ( _didChannelOpen )
 			{
 				bool result = MarvelUSBCompStreamsInterface.CloseBulk();
 				if ( !result )
 					throw new Exception("MarvelCompositeStream.CloseBulk(): " + _address );
+				_didChannelOpen = false;
 			}
 
             base.Close();
@@ -90,7 +91,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		 * This method will call the dll and get bytes from it
 		 * We have to create buffer and pass that to the dll.
 		 * The return value from this method is the status of the read. -1 means
-		 * some error occurred.
+		 * nothing could be read; a failed driver read throws.
 		 */
 		public override int Read()
 		{
@@ -99,7 +100,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			if ( _didChannelOpen )
 			{
 				byte[] buffer = new byte[1] ;
-				// Read with offset returns 0, not -1, when ReadBulk fails, so a failure stays -1.
+				// Read with offset throws when ReadBulk fails; no bytes read stays -1.
 				if ( Read(buffer, 0, 1) > 0 )
 					value = (int)buffer[0];	
 			}
@@ -141,8 +142,9 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			if ( _didChannelOpen && tempCount != 0 )
 			{
 				bool status = MarvelUSBCompStreamsInterface.ReadBulk(recvBytes, ref tempCount);
-				// Unlike Dot4Stream, a driver failure here returns 0 instead of -1.
-				if ( !status ) return 0;
+				// A driver failure throws, so it is not taken for an empty read.
+				if ( !status )
+					throw new Exception("MarvelCompositeStream.ReadBulk(): " + _address);
 				for ( int i=0; i < recvBytes.Length; i++ )
 				    bytes[i + offset] = recvBytes[i];
 
@@ -169,7 +171,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			{
 				ulong temp = (ulong)tempCount;
 				bool status = MarvelUSBCompStreamsInterface.WriteBulk(sendBuffer, ref temp);
-				if ( !status )
+				if ( !status || temp != (ulong)tempCount )
 					throw new Exception("MarvelCompositeStream.WriteBulk(): " + _address);
 
 				// Every successful write blocks the calling thread for half a second before

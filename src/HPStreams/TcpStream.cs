@@ -83,7 +83,9 @@ namespace Com.HP.App.HPToolkit.HPStreams
                     try
                     {
                         // A successful IPv6 retry returns at once and leaves the connection in
-                        // use.
+                        // use. The failed IPv4 client is closed first.
+                        if (_clientSocket != null)
+                            _clientSocket.Close();
                         Connect(address, timeOut, AddressFamily.InterNetworkV6);
                         return;
                     }
@@ -127,9 +129,10 @@ namespace Com.HP.App.HPToolkit.HPStreams
         {
             try
             {
-                if (_stream != null)
+                if (_clientSocket != null)
                 {
-                    _stream.Close();
+                    if (_stream != null)
+                        _stream.Close();
                     _clientSocket.Close();
                     _clientSocket = null;
                     _stream = null;

@@ -39,12 +39,13 @@ namespace Com.HP.App.HPToolkit.Tests
         }
 
         [Fact]
-        public void ContentLengthBodyThatEndsEarlyIsAReadException()
+        public void BodyThatEndsEarlyIsAReadException()
         {
             HttpProxy proxy = new HttpProxy();
 
             Assert.Equal(HttpProxyReturnValue.ReadException, Exchange(proxy, "HTTP/1.1 200 OK\r\nContent-Length: 10\r\n\r\nshort"));
             Assert.NotNull(proxy.ReadExceptionMsg);
+            Assert.Equal(HttpProxyReturnValue.ReadException, Exchange(proxy, "HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n5\r\nhello\r\n"));
         }
 
         [Fact]

@@ -807,6 +807,11 @@ namespace Com.HP.App.HPToolkit.HPProxy
                     throw new ReadException(e);
                 }
 
+                if (intch == -1)
+                {
+                    throw new ReadException(new Exception("HttpProxy.ReadChunkSize(): connection ended before the last chunk"));
+                }
+
                 contLengthChars[contLengthChar] = (char)intch;
                 contLengthChar++;
 

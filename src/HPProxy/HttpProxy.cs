@@ -296,7 +296,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
             }
             else
             {
-                _streams = (Stream)new BufferedStream(connection);
+                _streams = new BufferedStream(connection);
             }          
                 
             // Break apart the request

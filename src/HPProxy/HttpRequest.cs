@@ -189,7 +189,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
 				// accomodate all headers that are being passed to this entity
 				for(int counter=0; counter < headers.Length; counter++)
 				{
-					string header = (string) headers[counter];
+					string header = headers[counter];
 					// Splitting on every colon breaks values such as "Host:a:80" into several
 					// tokens, which are rejoined below.
 					string[] headerTokens = header.Split(new char[] {':'});

@@ -77,7 +77,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
         {
             get
             {
-                return (long)0;
+                return 0;
             }
             set
             {

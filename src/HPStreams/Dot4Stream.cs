@@ -105,7 +105,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 			{
 				byte[] buffer = new byte[1] ;
 				if ( Read(buffer, 0, 1) > 0 )
-					value = (int)buffer[0];	
+					value = buffer[0];	
 			}
 			return value;
 		}

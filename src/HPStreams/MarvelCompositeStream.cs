@@ -102,7 +102,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 				byte[] buffer = new byte[1] ;
 				// Read with offset throws when ReadBulk fails; no bytes read stays -1.
 				if ( Read(buffer, 0, 1) > 0 )
-					value = (int)buffer[0];	
+					value = buffer[0];	
 			}
 			return value;
 		}

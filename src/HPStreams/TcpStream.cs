@@ -182,7 +182,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
         {
             get
             {
-                return (long) 0;
+                return 0;
             }
             set{ }
         }

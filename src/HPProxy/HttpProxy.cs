@@ -260,10 +260,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
             SendHttpRequest(request);
 
             // receive the response
-            byte[] response = null;
-            response = ReceiveHttpResponse();
-
-            return response;
+            return ReceiveHttpResponse();
         }
 
         #region Pre-request Initialization Methods
@@ -303,8 +300,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
             PickApartRequest(request);
 
             // Default to UTF8 for starters until we know better.
-            System.Text.Encoding defEnc = System.Text.Encoding.UTF8;
-            SetCharacterEncoding(defEnc);
+            SetCharacterEncoding(System.Text.Encoding.UTF8);
 
         }
 
@@ -392,10 +388,9 @@ namespace Com.HP.App.HPToolkit.HPProxy
             if (f == null)
             {
                 // get the 8-bit representation of the request string, and send it along
-                System.Text.Encoding asciiEncoding = System.Text.Encoding.UTF8;
                 // The byte count sent comes from the UTF-8 encoding, not from the string length. A
                 // request with non-ASCII text therefore sends more bytes than it has characters.
-                Byte[] data = asciiEncoding.GetBytes(request);
+                Byte[] data = System.Text.Encoding.UTF8.GetBytes(request);
 
                 // the stream needs to know how many 8-bit bytes there are.
                 int sendBytes = data.Length;
@@ -437,10 +432,8 @@ namespace Com.HP.App.HPToolkit.HPProxy
         /// <returns>The body of the response.</returns>
         protected byte[] ReceiveHttpResponse()
         {
-            string[] headerResponse = null;
-
             // read the response header and decode it according to what the proxy
-            headerResponse = ReadHttpResponseHeaders();
+            string[] headerResponse = ReadHttpResponseHeaders();
 
             _response = new HttpResponse(headerResponse);
 
@@ -453,8 +446,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
             // Printers will send NO content when doing a HEAD!
             if (GetRequestMethod().Equals("HEAD"))
             {
-                System.Text.Encoding asciiEncoding = System.Text.Encoding.UTF8;
-                bodyResponse = asciiEncoding.GetBytes("HEAD request, no content");
+                bodyResponse = System.Text.Encoding.UTF8.GetBytes("HEAD request, no content");
             }
             else
             {

@@ -317,8 +317,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
 		protected string RetrieveMethodString()
 		{
 			// convert the enum to a string
-			string method = _method.ToString().ToUpper();
-			return method;
+			return _method.ToString().ToUpper();
 		}
 
 		protected string RetrieveProtocolVerString()

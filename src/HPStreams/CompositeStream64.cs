@@ -129,11 +129,9 @@ namespace Com.HP.App.HPToolkit.HPStreams
         /// </summary>
         public override int Read(byte[] buffer, int offset, int count)
         {
-            int bufferLen = count; //bufferLen rep the actual bytes to read.
-            ulong bytesRead = (ulong) bufferLen;
+            ulong bytesRead = (ulong) count;
             
-            byte[] origBuffer = buffer;
-            byte[] newBuffer = new byte[bufferLen] ;  
+            byte[] newBuffer = new byte[count] ;  
             
             if (_didChannelOpen && bytesRead != 0)
             {                
@@ -142,7 +140,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
                     throw new Exception("CompositeStreams64.ReadBulk(): " + _address);
 
                 for(int i = 0; i < newBuffer.Length; i++)
-                     origBuffer[i + offset] = newBuffer[i];
+                     buffer[i + offset] = newBuffer[i];
 
                 return (int)bytesRead;                
             }
@@ -152,22 +150,20 @@ namespace Com.HP.App.HPToolkit.HPStreams
 
         public override void Write(byte[] buffer, int offset, int count)
         {
-            int bufferLen = count; //bufferLen rep the actual bytes to read.
-            ulong bytesWrite = (ulong) bufferLen;
+            ulong bytesWrite = (ulong) count;
                         
-            byte[] origBuffer = buffer;
             // The native call takes a whole array with no offset, so only the requested slice is
             // copied out first. offset + count must lie within buffer, or the copy loop throws.
-            byte[] finalBuffer = new byte[bufferLen] ;  
+            byte[] finalBuffer = new byte[count] ;  
 
             //We need to copy just the bytes that will be written.
             for (int i = 0; i < finalBuffer.Length; i++)
-                finalBuffer[i] = origBuffer[i + offset];
+                finalBuffer[i] = buffer[i + offset];
                         
             if (_didChannelOpen)
             {
                bool didWritingToChannel = USBCompStreamsInterface64.WriteBulk(finalBuffer, ref bytesWrite);
-                if (didWritingToChannel == false || bytesWrite != (ulong) bufferLen)
+                if (didWritingToChannel == false || bytesWrite != (ulong) count)
                     throw new Exception("CompositeStreams64.WriteBulk(): " + _address);
                 // I do not know why we need a sleep here, but at the moment, without this
                 // sleep, the printer does not receive the complete job.

@@ -138,47 +138,44 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		public override int Read(byte[] buffer, int offset, int count)
 		{
 			// first create the appropriate sized array to read data into
-			byte[] bytes = buffer;
 			// A negative count makes this conversion wrap to a huge value, and the allocation
 			// below fails.
-			ulong tempCount = (ulong)count;
+			ulong bytesRead = (ulong)count;
 			// Reads go into a scratch array first, because the driver call takes no offset.
-			byte[] recvBytes = new byte[tempCount];
+			byte[] recvBytes = new byte[bytesRead];
 			
 			// if the connection is still good keep reading
-			if ( _didChannelOpen && tempCount != 0 )
+			if ( _didChannelOpen && bytesRead != 0 )
 			{
-				bool status = Dot4StreamsInterface.Read(recvBytes, ref tempCount);
+				bool status = Dot4StreamsInterface.Read(recvBytes, ref bytesRead);
 				if ( !status ) 
 					throw new Exception("Dot4Streams.Read(): " + _address);
 				for ( int i=0; i < recvBytes.Length; i++ )
-				    bytes[i + offset] = recvBytes[i];
+				    buffer[i + offset] = recvBytes[i];
 
 				// Returns the driver's reported count, which may be smaller than the count
 				// requested.
-				return (int) tempCount;
+				return (int) bytesRead;
 			}
 			return 0;
 		}
 
 		public override void Write(byte[] buffer, int offset, int count)
 		{
-			int tempCount = count;
-			byte[] bytes = buffer;
 			// The slice is copied out first, because the driver call always starts at index zero
 			// of the array it is given.
-			byte[] sendBuffer = new byte[tempCount];			
+			byte[] sendBuffer = new byte[count];			
 
 			for ( int i=0; i < sendBuffer.Length; i++ )
-                sendBuffer[i] = bytes[i + offset];
+                sendBuffer[i] = buffer[i + offset];
 
 			// When the channel is not open, the bytes are dropped silently and no exception is
 			// thrown.
 			if (_didChannelOpen)
 			{
-				ulong temp = (ulong)tempCount;
-				bool status = Dot4StreamsInterface.Write(sendBuffer, ref temp);
-				if ( !status || temp != (ulong)tempCount )
+				ulong bytesWritten = (ulong)count;
+				bool status = Dot4StreamsInterface.Write(sendBuffer, ref bytesWritten);
+				if ( !status || bytesWritten != (ulong)count )
 					throw new Exception("CompositeStreams.Write(): " + _address);
 			}
 		}

@@ -137,24 +137,23 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		public override int Read(byte[] buffer, int offset, int count)
 		{
 			// first create the appropriate sized array to read data into
-			byte[] bytes = buffer;
-			ulong tempCount = (ulong)count;
+			ulong bytesRead = (ulong)count;
 			// Holds the driver data before it is copied to the caller's offset.
-			byte[] recvBytes = new byte[tempCount];
+			byte[] recvBytes = new byte[bytesRead];
 
 			// if the connection is still good keep reading
-			if ( _didChannelOpen && tempCount != 0 )
+			if ( _didChannelOpen && bytesRead != 0 )
 			{
-				bool status = LegacyUSBCompStreamsInterface.ReadBulk(recvBytes, ref tempCount);
+				bool status = LegacyUSBCompStreamsInterface.ReadBulk(recvBytes, ref bytesRead);
 				// A driver failure throws, so it is not taken for an empty read.
 				if ( !status )
 					throw new Exception("LegacyCompositeStreams.ReadBulk(): " + _address);
 
 				for ( int i=0; i < recvBytes.Length; i++ )
-					bytes[i + offset] = recvBytes[i];
+					buffer[i + offset] = recvBytes[i];
 
 				// The byte count reported by the driver.
-				return (int) tempCount;
+				return (int) bytesRead;
 			}
 			return 0;
 		}
@@ -166,20 +165,18 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		public override void Write(byte[] buffer, int offset, int count)
 		{
 			// create a new Byte array to write to dll
-			int tempCount = count;
-			byte[] bytes = buffer;
 			// WriteBulk always starts at index zero, so the requested slice is copied here first.
-			byte[] sendBuffer = new byte[tempCount];
+			byte[] sendBuffer = new byte[count];
 
 			for ( int i=0; i < sendBuffer.Length; i++ )
-				sendBuffer[i] = bytes[i + offset];
+				sendBuffer[i] = buffer[i + offset];
 
 			// Nothing is sent, and no exception is raised, if the channel is closed.
 			if (_didChannelOpen)
 			{
-				ulong temp = (ulong)tempCount;
-				bool status = LegacyUSBCompStreamsInterface.WriteBulk(sendBuffer, ref temp);
-				if ( !status || temp != (ulong)tempCount )
+				ulong bytesWritten = (ulong)count;
+				bool status = LegacyUSBCompStreamsInterface.WriteBulk(sendBuffer, ref bytesWritten);
+				if ( !status || bytesWritten != (ulong)count )
 					throw new Exception("LegacyCompositeStreams.WriteBulk(): " + _address);
 
 				// Each successful write is followed by a 500 ms pause on the calling thread.

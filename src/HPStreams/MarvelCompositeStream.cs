@@ -134,22 +134,21 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		public override int Read(byte[] buffer, int offset, int count)
 		{
 			// first create the appropriate sized array to read data into
-			byte[] bytes = buffer;
-			ulong tempCount = (ulong)count;
-			byte[] recvBytes = new byte[tempCount];
+			ulong bytesRead = (ulong)count;
+			byte[] recvBytes = new byte[bytesRead];
 
 			// if the connection is still good keep reading
-			if ( _didChannelOpen && tempCount != 0 )
+			if ( _didChannelOpen && bytesRead != 0 )
 			{
-				bool status = MarvelUSBCompStreamsInterface.ReadBulk(recvBytes, ref tempCount);
+				bool status = MarvelUSBCompStreamsInterface.ReadBulk(recvBytes, ref bytesRead);
 				// A driver failure throws, so it is not taken for an empty read.
 				if ( !status )
 					throw new Exception("MarvelCompositeStream.ReadBulk(): " + _address);
 				for ( int i=0; i < recvBytes.Length; i++ )
-				    bytes[i + offset] = recvBytes[i];
+				    buffer[i + offset] = recvBytes[i];
 
 				// This is the count the driver reports, which may be below the count requested.
-				return (int) tempCount;
+				return (int) bytesRead;
 			}
 			return 0;
 		}
@@ -159,19 +158,17 @@ namespace Com.HP.App.HPToolkit.HPStreams
 		 */
 		public override void Write(byte[] buffer, int offset, int count)
 		{
-			int tempCount = count;
-			byte[] bytes = buffer;
 			// Copied into a zero-based array, because WriteBulk takes no offset.
-			byte[] sendBuffer = new byte[tempCount];
+			byte[] sendBuffer = new byte[count];
 
 			for ( int i=0; i < sendBuffer.Length; i++ )
-				sendBuffer[i] = bytes[i + offset];
+				sendBuffer[i] = buffer[i + offset];
 
 			if (_didChannelOpen)
 			{
-				ulong temp = (ulong)tempCount;
-				bool status = MarvelUSBCompStreamsInterface.WriteBulk(sendBuffer, ref temp);
-				if ( !status || temp != (ulong)tempCount )
+				ulong bytesWritten = (ulong)count;
+				bool status = MarvelUSBCompStreamsInterface.WriteBulk(sendBuffer, ref bytesWritten);
+				if ( !status || bytesWritten != (ulong)count )
 					throw new Exception("MarvelCompositeStream.WriteBulk(): " + _address);
 
 				// Every successful write blocks the calling thread for half a second before

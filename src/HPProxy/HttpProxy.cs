@@ -318,10 +318,10 @@ namespace Com.HP.App.HPToolkit.HPProxy
 
             // Analyze the request command line.
             // Get our first line that is GET/PUT .....
-            String _strtmp = request.Substring(0, request.IndexOf("\r\n"));
+            String requestLine = request.Substring(0, request.IndexOf("\r\n"));
 
             // get the request method
-            String[] strs = _strtmp.Split(" ".ToCharArray());
+            String[] strs = requestLine.Split(" ".ToCharArray());
             SetRequestMethod(strs[0]);
             SetRequestURL(strs[1]);
 
@@ -715,7 +715,7 @@ namespace Com.HP.App.HPToolkit.HPProxy
         /// </summary>
         private byte[] ReadChunkedResponseBody(Boolean bConversion)
         {
-            byte[] con = null;
+            byte[] body = null;
             byte[] buf = null;
             byte[] temp = null;
             int tempIndex = 0;
@@ -751,15 +751,15 @@ namespace Com.HP.App.HPToolkit.HPProxy
                 temp = new byte[tempIndex + currRead];
 
                 // copy previous result if exists
-                if (con != null)
+                if (body != null)
                 {
-                    System.Array.Copy(con, 0, temp, 0, tempIndex);
+                    System.Array.Copy(body, 0, temp, 0, tempIndex);
                 }
 
                 System.Array.Copy(buf, 0, temp, tempIndex, currRead);
 
-                con = temp;
-                tempIndex = con.Length;
+                body = temp;
+                tempIndex = body.Length;
 
                 // *VERY* VERY* VERY* Important!!!
                 // Convert the byte[] into unicode with UTF-8
@@ -779,8 +779,8 @@ namespace Com.HP.App.HPToolkit.HPProxy
         private int ReadChunkSize()
         {
             int MAX_CHAR_SIZE = 10;
-            char[] contLengthChars = new char[MAX_CHAR_SIZE];
-            int contLengthChar = 0;
+            char[] sizeLineChars = new char[MAX_CHAR_SIZE];
+            int sizeLineLength = 0;
             Boolean done = false;
             char cr = '\r';
             char nl = '\n';
@@ -804,30 +804,30 @@ namespace Com.HP.App.HPToolkit.HPProxy
                     throw new ReadException(new Exception("HttpProxy.ReadChunkSize(): connection ended before the last chunk"));
                 }
 
-                contLengthChars[contLengthChar] = (char)intch;
-                contLengthChar++;
+                sizeLineChars[sizeLineLength] = (char)intch;
+                sizeLineLength++;
 
-                done = contLengthChar >= 2 &&
-                    (contLengthChars[contLengthChar-2] == cr &&
-                        contLengthChars[contLengthChar-1] == nl);
+                done = sizeLineLength >= 2 &&
+                    (sizeLineChars[sizeLineLength-2] == cr &&
+                        sizeLineChars[sizeLineLength-1] == nl);
 
                 if (done)
                 {
-                    if (contLengthChar == 2)
+                    if (sizeLineLength == 2)
                     {
                         // this RECEIVED a newline, so we really aren't done
                         done = false;
-                        contLengthChar = 0;
-                        contLengthChars = new char[MAX_CHAR_SIZE];
+                        sizeLineLength = 0;
+                        sizeLineChars = new char[MAX_CHAR_SIZE];
                     }
                 }
             }
 
             // save our bytes read off to our read mech
-            _rawResponse.Append(contLengthChars, 0, contLengthChar);
+            _rawResponse.Append(sizeLineChars, 0, sizeLineLength);
 
             // build the string from the chars read
-            string s = new string(contLengthChars, 0, contLengthChar - 2);
+            string s = new string(sizeLineChars, 0, sizeLineLength - 2);
             s = s.Trim();
 
             // get the hex value of the string

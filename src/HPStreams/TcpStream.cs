@@ -6,7 +6,7 @@ namespace Com.HP.App.HPToolkit.HPStreams
 {
     
     /// <summary>
-    /// IPSocketStreams provides methods to open, close and access data from a
+    /// TcpStream provides methods to open, close and access data from a
     /// socket at a particular ip and port.  
     /// always has a communication end point at one end in a
     /// multinode configuration.  Normally this communication end point will
